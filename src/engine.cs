@@ -23,7 +23,7 @@ public class engine : MonoBehaviour {
 	public string[,,] objectConditions = new string[100,105,2];
 	public bool[] sceneInited = new bool[100];
 	public bool[] progressChecked = new bool[100];
-	public bool[] coffeeCheck = new bool[1];
+	public bool[] coffeeCheck = new bool[12];
 	public int coffeeCheckLen = 12;
 	public string currentScene = "main_menu";
 	public string previousScene = "main_menu";
@@ -867,7 +867,7 @@ public class engine : MonoBehaviour {
 		if (currentScene != "menu_credits" && newScene!="menu_credits") {
 			previousScene = currentScene;
 		}
-		if (currentScene != "mainmenu" && currentScene != "menu_credits") {
+		if (currentScene != "main_menu" && currentScene != "menu_credits") {
 			// Saved before currentScene is replaced, so the outgoing scene's objects are recorded
 			// under its own name.
 			saveSceneState (currentScene);
@@ -917,7 +917,7 @@ public class engine : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// coffeeCheck is indexed by achievement number. The default array holds a single entry, and
+	/// coffeeCheck is indexed by achievement number. The default array holds coffeeCheckLen entries, and
 	/// loaded options replace it. The popup and options save happen once per achievement, while the
 	/// Steam call is made every time.
 	/// </summary>

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks an exit to another scene.
+/// </summary>
+public class changeLocationObject : MonoBehaviour {
+}
