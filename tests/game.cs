@@ -51,6 +51,22 @@ public static class game {
 		return go;
 	}
 
+	// TAKE and the end of the item's fly-in.
+	public static void take (string item){
+		engine.Instance.debugAction ("TAKE(" + item + ")");
+		gi.showItemInInventory ();
+		gi.arrangeInterfaceObjects ();
+	}
+
+	// A click on the interface's button of that name.
+	public static void click (string button){
+		gi.interface_button_clicked (GameObject.Find (button) ?? new GameObject (button));
+	}
+
+	public static string text (GameObject textObject){
+		return textObject.GetComponent<TextMesh> ().text;
+	}
+
 	public static bool isIn (string name, string state){
 		return GameObject.Find (name).GetComponent<Animator> ().GetCurrentAnimatorStateInfo (0).IsName (state);
 	}

@@ -49,7 +49,8 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
-		public static float deltaTime = 0.05f;
+		// A power of two, so that frame times add up exactly and Invoke delays fall on frames.
+		public static float deltaTime = 0.0625f;
 	}
 
 	public static class Input {
