@@ -145,10 +145,12 @@ public class EngineTests {
 		});
 		Host.scenes ["hall"] = () => world.gameScene ();
 		engine.Instance.debugAction ("CHANGE_STATE(lamp=on)");
+		game.take ("card");
 		game.gi.interface_button_clicked (GameObject.Find ("exit_to_hall"));
 		Host.Run (2f);
 		Assert.Equal ("hall", engine.Instance.currentScene);
 		Assert.Null (GameObject.Find ("lamp"));
+		Assert.NotNull (GameObject.Find ("card"));
 
 		engine.Instance.debugAction ("REMOTE_STATE(S1E1_start_cutscene_01%lamp=broken),CHANGE_PREVIOUS_SCENE");
 		Host.Run (1.2f);
