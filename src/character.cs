@@ -10,7 +10,7 @@ public class character : MonoBehaviour {
 	public bool scriptMoving;
 	public bool forbidToMove;
 	public bool charBlocked;
-	public float speed = 2f;
+	private float speed = 2f;
 	private bool moving;
 	private bool withAction;
 	private Vector3 movePoint;

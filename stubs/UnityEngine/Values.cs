@@ -126,7 +126,7 @@ namespace UnityEngine {
 		public int pixelHeight = 1080;
 		public float orthographicSize = 2.5f;
 
-		public static Camera main { get { return GameObject.all.Where (g => !g.asset).SelectMany (g => g.components).OfType<Camera> ().FirstOrDefault (); } }
+		public static Camera main { get { return GameObject.all.Where (g => !g.root.asset).SelectMany (g => g.components).OfType<Camera> ().FirstOrDefault (); } }
 
 		float pixelsPerUnit { get { return pixelHeight / (2 * orthographicSize); } }
 
