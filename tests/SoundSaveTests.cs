@@ -3,12 +3,12 @@ using UnityEngine;
 using Xunit;
 
 public class SoundSaveTests {
-	static GameObject[] sources (string name, int count){
+	static GameObject sources (string name, int count){
 		GameObject go = new GameObject (name);
 		for (int i = 0; i < count; i++) {
 			go.AddComponent<AudioSource> ();
 		}
-		return new[] { go };
+		return go;
 	}
 
 	[Fact]
@@ -17,7 +17,7 @@ public class SoundSaveTests {
 			world.gameScene ();
 			sources ("radio", 1);
 			sources ("steps", 3);
-			sources ("beeps", 3) [0].AddComponent<randomizeSound> ().playInOrder = true;
+			sources ("beeps", 3).AddComponent<randomizeSound> ().playInOrder = true;
 		});
 		engine.Instance.debugAction ("SOUND_PLAY(radio)");
 		Assert.True (GameObject.Find ("radio").GetComponent<AudioSource> ().isPlaying);
