@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -37,9 +36,7 @@ public class textBase : MonoBehaviour {
 		if (loadedLanguage != game_interface.Instance.selectedLanguage) {
 			loadTexts ();
 		}
-		if (id.Contains ("%%")) {
-			id = id.Split (new string[] { "%%" }, StringSplitOptions.None) [1];
-		}
+		id = withoutSpeaker (id);
 		if (texts.ContainsKey (id)) {
 			return id;
 		}
@@ -60,10 +57,14 @@ public class textBase : MonoBehaviour {
 				continue;
 			}
 			string fullID = line.Substring (0, separator);
-			string id = fullID.Contains ("%%") ? fullID.Substring (fullID.IndexOf ("%%") + 2) : fullID;
+			string id = withoutSpeaker (fullID);
 			texts [id] = line.Substring (separator + 1).TrimEnd ('\r').Replace ("\\n", "\n");
 			fullIDs [id] = fullID;
 		}
+	}
+
+	private string withoutSpeaker (string id){
+		return id.Contains ("%%") ? id.Substring (id.IndexOf ("%%") + 2) : id;
 	}
 
 	// Lines are broken at spaces so that none is longer than lineLength, unless a single word is.
