@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The host's part: the game's persistent objects as its first scene holds them, the prefabs, and the scenes
-/// that Unity would load (engine scenes are not written here: a game scene gets an empty "objects" and the
-/// character).
+/// that Unity would load (engine scenes are not written here: every scene gets an empty "objects", and a
+/// game scene the character).
 /// </summary>
 public static class world {
 	public static GameObject root;
@@ -11,6 +11,7 @@ public static class world {
 	public static void build (){
 		Host.Reset ();
 		Host.scenes ["main_menu"] = () => {
+			new GameObject ("objects");
 			menuIcon ("mm_fb_en");
 			menuIcon ("mm_vk_ru");
 		};
@@ -74,7 +75,6 @@ public static class world {
 		g.loadingText.transform.GetChild (0).gameObject.AddComponent<textIngame> ();
 		g.debugField = child (gi, "debugField");
 		child (g.debugField, "enter_debug_field").AddComponent<UnityEngine.UI.InputField> ();
-		g.debugField.SetActive (false);
 		g.task = child (gi, "task");
 		g.task.AddComponent<Animator> ();
 		text (g.task, "taskText");

@@ -199,10 +199,15 @@ public class InterfaceTests {
 	[Fact]
 	public void TheDebugConsoleOpensOnlyInAQuietMainMenuAndRunsWhatIsTyped (){
 		game.start ();
+		Assert.False (game.gi.debugField.activeSelf);
 		game.click ("enable_debug_set");
 		Assert.False (game.gi.debugField.activeSelf);
 		engine.Instance.isTipsOn = false;
 		engine.Instance.isMusicOn = false;
+		engine.Instance.saveOptionsToDisc ();
+		world.build ();
+		Host.Run (0.1f);
+		Assert.False (game.gi.debugField.activeSelf);
 		game.click ("enable_debug_set");
 		Assert.True (game.gi.debugField.activeSelf);
 		GameObject.Find ("enter_debug_field").GetComponent<InputField> ().text = "SETGLOBAL(DONUTS=2)";

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -91,6 +92,10 @@ public class SoundSaveTests {
 		Host.Run (1.2f);
 		engine.Instance.saveGameToDisc (2);
 
+		Action startScene = Host.scenes ["S1E1_start_cutscene_01"];
+		world.build ();
+		Host.scenes ["S1E1_start_cutscene_01"] = startScene;
+		Host.Run (0.1f);
 		engine.Instance.loadGameFromDisc (1);
 		Host.Run (0.2f);
 		Assert.Equal ("S1E1_start_cutscene_01", engine.Instance.currentScene);
