@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +5,6 @@ using UnityEngine;
 /// </summary>
 public class bartonEmotions : MonoBehaviour {
 	public void setBartonEmotion (string text){
-		GetComponent<Animator> ().Play (text.Split (new string[] { "[[emo%" }, StringSplitOptions.None) [1].Split (']') [0]);
+		GetComponent<Animator> ().Play (character.emotion (text));
 	}
 }

@@ -101,6 +101,11 @@ public class character : MonoBehaviour {
 
 	// The [[emo%NAME]] tag's NAME is played as a state.
 	public void setOddyEmotion (string text){
-		setCharacterState (text.Split (new string[] { "[[emo%" }, StringSplitOptions.None) [1].Split (']') [0]);
+		setCharacterState (emotion (text));
+	}
+
+	// The NAME of a line's [[emo%NAME]] tag.
+	public static string emotion (string text){
+		return text.Split (new string[] { "[[emo%" }, StringSplitOptions.None) [1].Split (']') [0];
 	}
 }
