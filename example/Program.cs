@@ -4,8 +4,7 @@ using UnityEngine;
 // The game's start: its first scene's objects, Awake and Start; with an episode number, a new game of that
 // episode as the main menu's button starts it. Each line on standard input then runs as actions, as the
 // debug console runs them, followed by a second of frames.
-world.build ();
-Host.Run (0.1f);
+world.start ();
 if (args.Length > 0) {
 	engine.Instance.startNewGame (int.Parse (args [0]));
 	Host.Run (1f);

@@ -8,6 +8,12 @@ using UnityEngine;
 public static class world {
 	public static GameObject root;
 
+	// The game's start: its objects, then the first frames, where Awake and Start run and the main menu loads.
+	public static void start (){
+		build ();
+		Host.Run (0.1f);
+	}
+
 	public static void build (){
 		Host.Reset ();
 		Host.scenes ["main_menu"] = () => {

@@ -205,8 +205,7 @@ public class InterfaceTests {
 		engine.Instance.isTipsOn = false;
 		engine.Instance.isMusicOn = false;
 		engine.Instance.saveOptionsToDisc ();
-		world.build ();
-		Host.Run (0.1f);
+		world.start ();
 		Assert.False (game.gi.debugField.activeSelf);
 		game.click ("enable_debug_set");
 		Assert.True (game.gi.debugField.activeSelf);

@@ -93,9 +93,8 @@ public class SoundSaveTests {
 		engine.Instance.saveGameToDisc (2);
 
 		Action startScene = Host.scenes ["S1E1_start_cutscene_01"];
-		world.build ();
+		world.start ();
 		Host.scenes ["S1E1_start_cutscene_01"] = startScene;
-		Host.Run (0.1f);
 		engine.Instance.loadGameFromDisc (1);
 		Host.Run (0.2f);
 		Assert.Equal ("S1E1_start_cutscene_01", engine.Instance.currentScene);
@@ -141,8 +140,7 @@ public class SoundSaveTests {
 		engine.Instance.isVoiceOn = false;
 		game.gi.selectedLanguage = "RU";
 		engine.Instance.saveOptionsToDisc ();
-		world.build ();
-		Host.Run (0.1f);
+		world.start ();
 		Assert.False (engine.Instance.isMusicOn || engine.Instance.isTipsOn || engine.Instance.isVoiceOn);
 		Assert.Equal ("RU", game.gi.selectedLanguage);
 		Assert.False (engine.Instance.menuMusic.GetComponent<AudioSource> ().isPlaying);

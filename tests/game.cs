@@ -19,8 +19,7 @@ public static class game {
 		eps.records = new int[5];
 		log = new StringWriter ();
 		Console.SetOut (log);
-		world.build ();
-		Host.Run (0.1f);
+		world.start ();
 	}
 
 	// A new game of episode 1 with this table as the episode's own, in a start scene that build fills.
