@@ -522,7 +522,7 @@ public class engine : MonoBehaviour {
 				string tmp = s.Replace ("WAIT(", string.Empty).Replace (")", string.Empty);
 				// This only schedules a later AFTER check. Actions after WAIT in the same list run
 				// immediately, not after the delay.
-				Invoke ("waitForAction",float.Parse(tmp));
+				Invoke ("waitForAction",float.Parse(tmp, System.Globalization.CultureInfo.InvariantCulture));
 				recognized = true;
 			}
 			if(s.Contains("SETGLOBAL")){

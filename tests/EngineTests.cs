@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -112,7 +113,10 @@ public class EngineTests {
 		game.play (game.rule ("AFTER", "step_2", "nil", "CHAR_MOVE(door),SETAFTER(step_3)")
 			+ game.rule ("AFTER", "step_3", "nil", "SETGLOBAL(DONUTS=3)"),
 			() => { world.gameScene (); game.obj ("door", "closed", 2, 1.5f); });
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo ("ru-RU");
 		engine.Instance.debugAction ("SETAFTER(step_2),WAIT(0.5)");
+		CultureInfo.CurrentCulture = culture;
 		Host.Run (0.4f);
 		Assert.Equal ("step_2", engine.Instance.afterAction);
 		Host.Run (0.2f);
