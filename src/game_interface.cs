@@ -325,8 +325,9 @@ public class game_interface : MonoBehaviour {
 			currentInventoryOffset -= 7;
 			if (currentInventoryOffset < 0) {
 				// This is integer division, so CeilToInt gets a whole number and the result is the
-				// start of the last page. With 10 items, 10/7 = 1 and the offset becomes 7.
-				currentInventoryOffset = Mathf.CeilToInt (getInventoryRealLength () / 7) * 7;
+				// start of the last page. With 10 items, 9/7 = 1 and the offset becomes 7, and with
+				// 14 items, 13/7 = 1 gives 7 too.
+				currentInventoryOffset = Mathf.CeilToInt ((getInventoryRealLength () - 1) / 7) * 7;
 			}
 			arrangeInterfaceObjects ();
 		}
@@ -408,7 +409,7 @@ public class game_interface : MonoBehaviour {
 			engine.Instance.playSoundByID ("button");
 			currentInventoryOffset -= 7;
 			if (currentInventoryOffset < 0) {
-				currentInventoryOffset = Mathf.CeilToInt (getInventoryRealLength () / 7) * 7;
+				currentInventoryOffset = Mathf.CeilToInt ((getInventoryRealLength () - 1) / 7) * 7;
 			}
 			arrangeInterfaceObjects ();
 		}
@@ -1209,7 +1210,7 @@ public class game_interface : MonoBehaviour {
 				return i;
 			}
 		}
-		return 0;
+		return inventory.Length-1;
 	}
 
 	public void showLoadingText(){

@@ -40,6 +40,12 @@ public class InterfaceTests {
 		Assert.Equal (0, game.gi.currentInventoryOffset);
 		game.click ("inventory_button_up");
 		Assert.Equal (7, game.gi.currentInventoryOffset);
+		for (int i = 10; i < 19; i++) {
+			game.take ("card");
+		}
+		game.click ("inventory_button_down");
+		Assert.Equal (14, game.gi.currentInventoryOffset);
+		Assert.Equal (1.19f, game.gi.inventory [14].transform.position.y);
 	}
 
 	[Fact]
