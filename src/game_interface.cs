@@ -421,16 +421,16 @@ public class game_interface : MonoBehaviour {
 				return;
 			}
 			engine.Instance.playSoundByID ("button");
-			engine.Instance.pauseMusic (false);
-			if (engine.Instance.isMusicOn) {
-				engine.Instance.menuMusic.GetComponent<AudioSource>().Play();
-			}
 			hideActionInterface ("empty");
 			hideInventoryObjectSelection ();
 			if (character.Instance != null) {
 				if (character.Instance.forbidToMove) {
 					return;
 				}
+			}
+			engine.Instance.pauseMusic (false);
+			if (engine.Instance.isMusicOn) {
+				engine.Instance.menuMusic.GetComponent<AudioSource>().Play();
 			}
 			engine.Instance.changeScene ("main_menu");
 		}

@@ -243,6 +243,12 @@ public class InterfaceTests {
 		Assert.Equal ("S1E1_cabin", engine.Instance.currentScene);
 
 		engine.Instance.debugAction ("MUSIC_PLAY(S1E1_theme)");
+		character.Instance.forbidToMove = true;
+		game.click ("pause_button");
+		Assert.Equal ("S1E1_cabin", engine.Instance.currentScene);
+		Assert.True (GameObject.Find ("sound_S1E1_theme").GetComponent<AudioSource> ().isPlaying);
+		Assert.False (engine.Instance.menuMusic.GetComponent<AudioSource> ().isPlaying);
+		character.Instance.forbidToMove = false;
 		game.click ("pause_button");
 		Assert.Equal ("main_menu", engine.Instance.currentScene);
 		Assert.False (GameObject.Find ("sound_S1E1_theme").GetComponent<AudioSource> ().isPlaying);
