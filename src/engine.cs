@@ -317,7 +317,7 @@ public class engine : MonoBehaviour {
 					if (checkObjectConditions (logicConditions [i, 2])) {//search for conditions
 						// For ANY_OBJECT rows, a text entry named object_action takes precedence
 						// and is spoken instead of the row's own actions.
-						if (logicConditions [i, 1] == "ANY_OBJECT" && textBase.Instance.getTextByID (currentObject + "_" + currentAction, engine.S1E1_FIND_ROOMBA) != "not_found") {
+						if (logicConditions [i, 1] == "ANY_OBJECT" && textBase.Instance.getTextByID (currentObject + "_" + currentAction, 30) != "not_found") {
 							implementActions("TALK(" + textBase.Instance.getTextFullID(currentObject + "_" + currentAction + "^dialogSet^1") + ")");
 							return;
 						}else{
@@ -905,7 +905,7 @@ public class engine : MonoBehaviour {
 
 	void sayLocationName(){
 		// Speaks only when a location name text exists for this scene.
-		if (textBase.Instance.getTextByID ("special_location_name_" + currentScene, engine.S1E1_FIND_ROOMBA) == "not_found") {
+		if (textBase.Instance.getTextByID ("special_location_name_" + currentScene, 30) == "not_found") {
 			return;
 		}
 		textToVoice.GetComponent<TestVoice> ().sayText ("special_location_name_" + currentScene);

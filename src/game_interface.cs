@@ -1015,9 +1015,9 @@ public class game_interface : MonoBehaviour {
 			character_say ("nextTip_fb^dialogSet^1");
 			return;
 		}
-		// Quest variable 56 selects a tip prefix, with "0" and "1" meaning none. A value of "2"
+		// The current episode selects a tip prefix, with "0" and "1" meaning none. Episode 2
 		// and step 4 give "nextTip_24".
-		string prefix = engine.Instance.globalQuestVariables [56].ToString ();
+		string prefix = engine.Instance.globalQuestVariables [engine.CURRENT_EPISODE].ToString ();
 		if (prefix == "0" || prefix == "1") {
 			prefix = string.Empty;
 		}
