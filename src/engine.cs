@@ -165,7 +165,7 @@ public class engine : MonoBehaviour {
 		}
 		if (Application.platform == RuntimePlatform.Android) {
 			// Keeps the screen from dimming during play on Android.
-			Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+			Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		}
 	}
 
@@ -454,8 +454,8 @@ public class engine : MonoBehaviour {
 				GameObject.Find ("_GameInterface").GetComponent<game_interface> ().currentObject = GameObject.Find(tmp);
 				// The target's first child marks the point the character walks to, so the target
 				// needs at least one child.
-				Vector2 movePoint = (Vector2)GameObject.Find(tmp).transform.GetChild(0).transform.position;
-				character.Instance.setMovement ((Vector2)movePoint, (Vector2)(GameObject.Find (tmp).transform.position),true);
+				Vector2 movePoint = GameObject.Find(tmp).transform.GetChild(0).transform.position;
+				character.Instance.setMovement (movePoint, GameObject.Find (tmp).transform.position,true);
 				recognized = true;
 			}
 			if(s.Contains("CHAR_STATE")){ 
@@ -827,8 +827,7 @@ public class engine : MonoBehaviour {
 			if(tmpObj.GetComponent<inventory_object>()!=null){ //fix for inventory anim
 				Vector3 tmpPos = tmpObj.transform.position;
 				Vector3 tmpScale = tmpObj.transform.localScale;
-				RuntimeAnimatorController tmpController = (RuntimeAnimatorController)Resources.Load ("animations/inventory_object_still");
-				tmpObj.GetComponent<inventory_object> ().anim.runtimeAnimatorController = tmpController;
+				tmpObj.GetComponent<inventory_object> ().anim.runtimeAnimatorController = (RuntimeAnimatorController)Resources.Load ("animations/inventory_object_still");
 				tmpObj.GetComponent<inventory_object> ().anim.enabled = true;
 				tmpObj.transform.position = tmpPos;
 				tmpObj.transform.localScale = tmpScale;
@@ -1018,8 +1017,7 @@ public class engine : MonoBehaviour {
 		
 		//save state of objects
 		
-		Component[] animators;
-		animators = GameObject.Find ("objects").GetComponentsInChildren (typeof(Animator));
+		Component[] animators = GameObject.Find ("objects").GetComponentsInChildren (typeof(Animator));
 		int j = 0;
 		// Rows are rewritten from 0 in child order, and rows beyond this scene's current animator
 		// count keep their older values.
@@ -1055,8 +1053,7 @@ public class engine : MonoBehaviour {
 		}		
 		
 		//restore state
-		Component[] animators;
-		animators = GameObject.Find ("objects").GetComponentsInChildren (typeof(Animator));
+		Component[] animators = GameObject.Find ("objects").GetComponentsInChildren (typeof(Animator));
 		foreach (Component animator in animators) {
 			bool inited = false;
 			for(int i=0;i<objectConditions.GetLength(1);i++){

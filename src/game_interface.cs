@@ -283,7 +283,7 @@ public class game_interface : MonoBehaviour {
 			inventory_item_active.transform.position = scene_object_name.transform.position;
 			// создать новый объект для отображения на камере
 			if (Application.platform != RuntimePlatform.Android) {
-				selectedInvItem = (GameObject)Instantiate (scene_object_name, new Vector2 (-100, 0), scene_object_name.transform.rotation);
+				selectedInvItem = Instantiate (scene_object_name, new Vector2 (-100, 0), scene_object_name.transform.rotation);
 				selectedInvItem.GetComponent<inventory_object> ().onMouse = true;
 				selectedInvItem.GetComponent<SpriteRenderer> ().sortingOrder = 15;
 				selectedInvItem.transform.localScale = new Vector2 (0.35f, 0.35f);
@@ -1072,7 +1072,7 @@ public class game_interface : MonoBehaviour {
 					emptySlotNumber = getInventoryEmptySlotNumber ();
 					// The item appears slightly left of the camera centre. In special mode it is
 					// announced and sent straight to the inventory.
-					inventory [emptySlotNumber] = (GameObject)Instantiate (inventoryItems [i], new Vector3 (Camera.main.transform.position.x - 0.3f, Camera.main.transform.position.y, -0.1f), inventoryItems [i].transform.rotation);
+					inventory [emptySlotNumber] = Instantiate (inventoryItems [i], new Vector3 (Camera.main.transform.position.x - 0.3f, Camera.main.transform.position.y, -0.1f), inventoryItems [i].transform.rotation);
 					if (!engine.Instance.specialMode) {
 						inventory [emptySlotNumber].GetComponent<Animator> ().Play ("scaleToNormal");
 						setTextToTextObject (GameObject.Find ("takenObjectName"), item);
@@ -1096,7 +1096,7 @@ public class game_interface : MonoBehaviour {
 							emptySlotNumber = getInventoryEmptySlotNumber ();
 							// Restored items skip the fly-in: they are parented, their Animator is
 							// disabled, and they are named by sceneObjectName.
-							inventory [emptySlotNumber] = (GameObject)Instantiate (inventoryItems [i], new Vector3 (0, 0.84f, -0.1f), inventoryItems [i].transform.rotation);
+							inventory [emptySlotNumber] = Instantiate (inventoryItems [i], new Vector3 (0, 0.84f, -0.1f), inventoryItems [i].transform.rotation);
 							inventory [emptySlotNumber].transform.parent = inventoryObject.transform;
 							inventory [emptySlotNumber].GetComponent<Animator> ().enabled = false;
 							inventory [emptySlotNumber].name = inventory [emptySlotNumber].GetComponent<inventory_object> ().sceneObjectName;
