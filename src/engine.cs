@@ -286,13 +286,13 @@ public class engine : MonoBehaviour {
 				s1[1] = s1[1].Replace ("ACTIONS[", string.Empty).Replace ("]", string.Empty); //actions
 				
 				string[] s2 = s1[0].Split (","[0]); //[0] - action, [1] - object, [2] - objectconditions
-				string a = s2[0].Replace ("ACTION(", string.Empty).Replace (")", string.Empty);
-				string b = s2[1].Replace ("OBJECT(", string.Empty).Replace (")", string.Empty);
-				string c = s2[2].Replace ("OBJECT_STATES(", string.Empty).Replace (")", string.Empty);
+				string action = s2[0].Replace ("ACTION(", string.Empty).Replace (")", string.Empty);
+				string objectName = s2[1].Replace ("OBJECT(", string.Empty).Replace (")", string.Empty);
+				string objectStates = s2[2].Replace ("OBJECT_STATES(", string.Empty).Replace (")", string.Empty);
 				
-				logicConditions[j, 0] = a;
-				logicConditions[j, 1] = b;
-				logicConditions[j, 2] = c;
+				logicConditions[j, 0] = action;
+				logicConditions[j, 1] = objectName;
+				logicConditions[j, 2] = objectStates;
 				logicConditions[j, 3] = s1 [1];
 			}
 		}
