@@ -153,10 +153,10 @@ public class game_interface : MonoBehaviour {
 		GameObject[] resultObjects = new GameObject[100];
 		int resKey = 0;
 		Component[] allObjects = GameObject.Find ("objects").GetComponentsInChildren (typeof(Animator));
-		foreach (Component CurrentcObject in allObjects) {
-			if(CurrentcObject.GetComponent<BoxCollider2D>()!=null){
-				if(CurrentcObject.GetComponent<BoxCollider2D>().isActiveAndEnabled){
-					resultObjects[resKey] = CurrentcObject.transform.gameObject;
+		foreach (Component animator in allObjects) {
+			if(animator.GetComponent<BoxCollider2D>()!=null){
+				if(animator.GetComponent<BoxCollider2D>().isActiveAndEnabled){
+					resultObjects[resKey] = animator.transform.gameObject;
 					resKey++;
 				}
 			}
@@ -165,8 +165,8 @@ public class game_interface : MonoBehaviour {
 		return resultObjects;
 	}    
 
-	public void scene_object_clicked(GameObject scene_object_name){
-		currentObject = scene_object_name;
+	public void scene_object_clicked(GameObject clicked_object){
+		currentObject = clicked_object;
 		// With an inventory item selected, a click on a scene object means using that item on it.
 		// Objects with a "pivot" child are walked to first, and checkAction is not called here for
 		// them.
@@ -197,7 +197,7 @@ public class game_interface : MonoBehaviour {
 			// World clamps come first and the pixel clamps after them can override. The left edge
 			// stays at least 50 px in, the right edge at most at 85% of the width, and y stays
 			// between -0.42 and 1.23. Screens narrower than 1.4 also keep x between -1.9 and 0.85.
-			actionInterface.transform.position = scene_object_name.transform.position;
+			actionInterface.transform.position = clicked_object.transform.position;
 			if (actionInterface.transform.position.x > (1.65f)) {
 				actionInterface.transform.position = new Vector2 (1.65f, actionInterface.transform.position.y);
 			}
@@ -209,12 +209,12 @@ public class game_interface : MonoBehaviour {
 					actionInterface.transform.position = new Vector2 (0.85f, actionInterface.transform.position.y);
 				}
 			}
-			Vector3 abuttonPosStart = UnityEngine.Camera.main.WorldToScreenPoint (new Vector3 (actionInterface.transform.position.x - actionInterface.GetComponent<Renderer> ().bounds.size.x / 2, actionInterface.transform.position.y));
-			Vector3 abuttonPosEnd = UnityEngine.Camera.main.WorldToScreenPoint (new Vector3 (actionInterface.transform.position.x + actionInterface.GetComponent<Renderer> ().bounds.size.x / 2, actionInterface.transform.position.y));
-			if (abuttonPosStart.x < 50) {
+			Vector3 leftEdgeOnScreen = UnityEngine.Camera.main.WorldToScreenPoint (new Vector3 (actionInterface.transform.position.x - actionInterface.GetComponent<Renderer> ().bounds.size.x / 2, actionInterface.transform.position.y));
+			Vector3 rightEdgeOnScreen = UnityEngine.Camera.main.WorldToScreenPoint (new Vector3 (actionInterface.transform.position.x + actionInterface.GetComponent<Renderer> ().bounds.size.x / 2, actionInterface.transform.position.y));
+			if (leftEdgeOnScreen.x < 50) {
 				actionInterface.transform.position = new Vector2 (UnityEngine.Camera.main.ScreenToWorldPoint(new Vector3(50,actionInterface.transform.position.y, actionInterface.transform.position.z)).x + actionInterface.GetComponent<Renderer> ().bounds.size.x / 2, actionInterface.transform.position.y);
 			}
-			if (abuttonPosEnd.x > UnityEngine.Camera.main.pixelWidth*0.85f) {
+			if (rightEdgeOnScreen.x > UnityEngine.Camera.main.pixelWidth*0.85f) {
 				actionInterface.transform.position = new Vector2 (UnityEngine.Camera.main.ScreenToWorldPoint(new Vector3(UnityEngine.Camera.main.pixelWidth*0.85f,actionInterface.transform.position.y, actionInterface.transform.position.z)).x - actionInterface.GetComponent<Renderer> ().bounds.size.x / 2, actionInterface.transform.position.y);
 			}
 			if (actionInterface.transform.position.y < -0.42f) {
@@ -226,13 +226,13 @@ public class game_interface : MonoBehaviour {
 
 
 			talkIcon.SetActive (false);
-			if (scene_object_name.GetComponent<isTalkObject> () != null) {
+			if (clicked_object.GetComponent<isTalkObject> () != null) {
 				talkIcon.SetActive (true);
 			}
 			actionInterface.GetComponent<Animator> ().Play ("action_interface_open");
 			engine.Instance.playSoundByID ("action_interface_open");
 			onMouseName.transform.position = new Vector2 (0, -100);
-			setTextToTextObject (actionInterface_objectName, scene_object_name.GetComponent<scene_object> ().sceneObjectName);
+			setTextToTextObject (actionInterface_objectName, clicked_object.GetComponent<scene_object> ().sceneObjectName);
 			isActionPerformed = true;
 			isInterfaceOpened = true;
 			Instance.currentAction = string.Empty;
@@ -245,8 +245,8 @@ public class game_interface : MonoBehaviour {
 		isActionPerformed = false;
 	}
 
-	public void inventory_object_clicked(GameObject scene_object_name){ // при клике по объекту в инвентаре
-		currentObject = scene_object_name;
+	public void inventory_object_clicked(GameObject clicked_object){ // при клике по объекту в инвентаре
+		currentObject = clicked_object;
 		if (inventoryObjectSelected) { // если выбран объект из инвентаря
 			// Clicking the already selected item again only deselects it.
 			if (currentInventoryActiveObject.name == currentObject.name) {
@@ -269,21 +269,21 @@ public class game_interface : MonoBehaviour {
 		} else { // если объект выбирается по клику мыши.
 			engine.Instance.playSoundByID ("action_interface_open");
 			currentInventoryActiveObject = currentObject;
-			actionInterface.transform.position = new Vector2 (inventoryObject.transform.GetChild (0).transform.position.x - 1.2f, scene_object_name.transform.position.y);
+			actionInterface.transform.position = new Vector2 (inventoryObject.transform.GetChild (0).transform.position.x - 1.2f, clicked_object.transform.position.y);
 
 			talkIcon.SetActive (false);
-			if (scene_object_name.GetComponent<isTalkObject> () != null) {
+			if (clicked_object.GetComponent<isTalkObject> () != null) {
 				talkIcon.SetActive (true);
 			}
 			actionInterface.GetComponent<Animator>().Play("action_interface_open");
-			setTextToTextObject(actionInterface_objectName, scene_object_name.GetComponent<inventory_object>().sceneObjectName);
+			setTextToTextObject(actionInterface_objectName, clicked_object.GetComponent<inventory_object>().sceneObjectName);
 			isActionPerformed = true;
 			isInterfaceOpened = true;
 			inventoryObjectSelected = true; // все действия теперь меняются на USEON
-			inventory_item_active.transform.position = scene_object_name.transform.position;
+			inventory_item_active.transform.position = clicked_object.transform.position;
 			// создать новый объект для отображения на камере
 			if (Application.platform != RuntimePlatform.Android) {
-				selectedInvItem = Instantiate (scene_object_name, new Vector2 (-100, 0), scene_object_name.transform.rotation);
+				selectedInvItem = Instantiate (clicked_object, new Vector2 (-100, 0), clicked_object.transform.rotation);
 				selectedInvItem.GetComponent<inventory_object> ().onMouse = true;
 				selectedInvItem.GetComponent<SpriteRenderer> ().sortingOrder = 15;
 				selectedInvItem.transform.localScale = new Vector2 (0.35f, 0.35f);
@@ -344,30 +344,30 @@ public class game_interface : MonoBehaviour {
 		}
 	}
 
-	public void interface_button_clicked(GameObject buttonName){
-		if (buttonName.name == "enable_debug_set") {
+	public void interface_button_clicked(GameObject button){
+		if (button.name == "enable_debug_set") {
 			debugPanel ();
 		}
 
-		if (buttonName.name == "action_interface_look" || buttonName.name == "action_interface_use" || buttonName.name == "action_interface_talk") {
+		if (button.name == "action_interface_look" || button.name == "action_interface_use" || button.name == "action_interface_talk") {
 			engine.Instance.playSoundByID ("button");
 			isActionPerformed = true;
 			hideInventoryObjectSelection();
 			CancelInvoke ("hideActionInterfaceByTimer");
 		}
 
-		if (buttonName.GetComponent<Animator> () != null) {
-			if (buttonName.GetComponent<changeLocationObject> () == null) {
-				buttonName.GetComponent<Animator>().Play("button_pressed");
+		if (button.GetComponent<Animator> () != null) {
+			if (button.GetComponent<changeLocationObject> () == null) {
+				button.GetComponent<Animator>().Play("button_pressed");
 			}
 		}
 
-		if (buttonName.GetComponent<changeLocationObject> () != null) {
-			if (buttonName.transform.childCount > 0) {
-				if (buttonName.transform.GetChild (0).name == "pivot") {
+		if (button.GetComponent<changeLocationObject> () != null) {
+			if (button.transform.childCount > 0) {
+				if (button.transform.GetChild (0).name == "pivot") {
 					// если есть точка входа - идем к ней
-					Vector2 pivotPos = buttonName.transform.GetChild(0).transform.position;
-					character.Instance.setMovement (pivotPos, buttonName.transform.position, true);
+					Vector2 pivotPos = button.transform.GetChild(0).transform.position;
+					character.Instance.setMovement (pivotPos, button.transform.position, true);
 					// The first click walks to the exit and opens a 0.5 s window. A second click
 					// inside that window places the character on the pivot at once and marks the
 					// scene change.
@@ -381,22 +381,22 @@ public class game_interface : MonoBehaviour {
 				}
 			}
 			currentAction = "USE";
-			currentObject = buttonName;
+			currentObject = button;
 		}
 
-		if (buttonName.name == "action_interface_close") {
+		if (button.name == "action_interface_close") {
 			engine.Instance.playSoundByID ("button");
 			currentAction = "USE";
 			engine.Instance.checkAction (currentAction, "exit_current_scene");
 		}
 
-		if (buttonName.name == "action_terminal_close") {
+		if (button.name == "action_terminal_close") {
 			engine.Instance.playSoundByID ("button");
 			currentAction = "USE";
 			engine.Instance.checkAction(currentAction, "exit_terminal_scene");
 		}
 
-		if (buttonName.name == "inventory_button_down") {
+		if (button.name == "inventory_button_down") {
 			engine.Instance.playSoundByID ("button");
 			currentInventoryOffset += 7;
 			if (currentInventoryOffset >= getInventoryRealLength ()) {
@@ -405,7 +405,7 @@ public class game_interface : MonoBehaviour {
 			arrangeInterfaceObjects ();
 		}
 
-		if (buttonName.name == "inventory_button_up") {
+		if (button.name == "inventory_button_up") {
 			engine.Instance.playSoundByID ("button");
 			currentInventoryOffset -= 7;
 			if (currentInventoryOffset < 0) {
@@ -414,7 +414,7 @@ public class game_interface : MonoBehaviour {
 			arrangeInterfaceObjects ();
 		}
 
-		if (buttonName.name == "pause_button") {
+		if (button.name == "pause_button") {
 			// Pausing is ignored while a taken item is still flying into the inventory, a window
 			// of 1 s.
 			if (objectGoesToInterface) {
@@ -435,16 +435,16 @@ public class game_interface : MonoBehaviour {
 			engine.Instance.changeScene ("main_menu");
 		}
 
-		if (buttonName.name == "help_button") {
+		if (button.name == "help_button") {
 			engine.Instance.playSoundByID ("button");
 			hideActionInterface ("empty");
 			sayTip ();
 		}
 
-		if (buttonName.name == "skip_intro") {
+		if (button.name == "skip_intro") {
 			engine.Instance.checkAction("USE", "S1E1_skip_start_cutscene");
 		}
-		if (buttonName.name == "S1E1_ending_menu") {
+		if (button.name == "S1E1_ending_menu") {
 			engine.Instance.playSoundByID ("button");
 			engine.Instance.pauseMusic (false);
 			if (engine.Instance.isMusicOn) {
@@ -530,14 +530,14 @@ public class game_interface : MonoBehaviour {
 	}
 
 	public void character_say(string dialog_id){
-		string objectWork = "default";
+		string speaker = "default";
 		GameObject charGO = null;
 		// An id of the form "speaker%%rest" names the scene object that speaks. Without "%%" the
 		// speaker is "default", meaning the player character.
 		if (dialog_id.Contains ("%%")) {
 			string[] speakObj = dialog_id.Split (new string[] { "%%" }, StringSplitOptions.None);
-			objectWork = speakObj [0];
-			charGO = GameObject.Find (objectWork);
+			speaker = speakObj [0];
+			charGO = GameObject.Find (speaker);
 			if (charGO != null) {
 				subtitles.transform.position = new Vector2 (charGO.gameObject.transform.position.x, charGO.gameObject.transform.position.y);
 			}
@@ -555,7 +555,7 @@ public class game_interface : MonoBehaviour {
 		// voice clip, so "Hi there!" (9 characters) gets the short one.
 		int lengthOfText = removeEmotions(originalText).Length;
 
-		if (objectWork == "default") {
+		if (speaker == "default") {
 			if (character.Instance != null) {
 				charGO = character.Instance.gameObject;
 			}
@@ -595,34 +595,34 @@ public class game_interface : MonoBehaviour {
 			}
 			subtitles.GetComponent<TextMesh> ().color = new Color (1, 1, 0.34f);
 		}
-		if (objectWork == "sleepingOdissey" || objectWork == "char_diet" || objectWork == "oddy_in_shower" || objectWork == "radio_talk" || objectWork == "oddy_in_shower_wash") {
+		if (speaker == "sleepingOdissey" || speaker == "char_diet" || speaker == "oddy_in_shower" || speaker == "radio_talk" || speaker == "oddy_in_shower_wash") {
 			subtitles.GetComponent<TextMesh> ().color = new Color (1, 1, 0.34f);
 		}
-		if (objectWork == "oddy_in_shower_wash") {
+		if (speaker == "oddy_in_shower_wash") {
 			if (engine.Instance.isVoiceOn) {
 				engine.Instance.playSoundByID ("oddy_sing");
 			}
 		}
 
-		if (objectWork == "duck" || objectWork == "rubber_duck_inv") {
+		if (speaker == "duck" || speaker == "rubber_duck_inv") {
 			subtitles.GetComponent<TextMesh> ().color = new Color (1, 1, 0.71f);
 		}
-		if (objectWork == "rat_01" || objectWork == "rat_02") {
+		if (speaker == "rat_01" || speaker == "rat_02") {
 			subtitles.GetComponent<TextMesh> ().color = new Color (1, 0.25f, 0.5f);
 		}
-		if (objectWork == "brother_talk") {
+		if (speaker == "brother_talk") {
 			subtitles.GetComponent<TextMesh> ().color = new Color (1, 0f, 0.2f);
 		}
-		if (objectWork == "door" || objectWork == "screen_panel_comp" || objectWork == "coffee_machine") {
+		if (speaker == "door" || speaker == "screen_panel_comp" || speaker == "coffee_machine") {
 			subtitles.GetComponent<TextMesh> ().color = new Color (1, 1, 1);
 		}
-		if (objectWork == "intercom_enabling" || objectWork == "intercom" || objectWork == "barton" || objectWork == "robot_diet" || objectWork == "robot_barton" || objectWork == "intercom_point" || objectWork == "radio") {
+		if (speaker == "intercom_enabling" || speaker == "intercom" || speaker == "barton" || speaker == "robot_diet" || speaker == "robot_barton" || speaker == "intercom_point" || speaker == "radio") {
 			subtitles.GetComponent<TextMesh> ().color = new Color (0.7f, 0.83f, 1);
 		}
 
 
 		if (charGO != null) {
-			if (objectWork == "intercom" ||objectWork == "intercom_point" ||objectWork == "intercom_enabling") {
+			if (speaker == "intercom" ||speaker == "intercom_point" ||speaker == "intercom_enabling") {
 				if (GameObject.Find ("S1E1_obj_intercom") != null) {
 					GameObject.Find ("S1E1_obj_intercom").GetComponent<Animator> ().Play ("intercomTalking");
 				}
@@ -637,10 +637,10 @@ public class game_interface : MonoBehaviour {
 					}
 				}
 			}
-			if (objectWork == "barton") {
+			if (speaker == "barton") {
 				GameObject.Find ("scene01_obj_barton").GetComponent<Animator> ().Play ("barton_talk");
 			}
-			if (objectWork == "oddy_in_shower") {
+			if (speaker == "oddy_in_shower") {
 				if (GameObject.Find ("S1E1_shower_obj_shower_oddy") != null) {
 					GameObject.Find ("S1E1_shower_obj_shower_oddy").GetComponent<Animator> ().Play ("S1E1_oddy_in_shower_talk");
 				}
@@ -655,11 +655,11 @@ public class game_interface : MonoBehaviour {
 					}
 				}
 			}
-			if (objectWork == "brother_talk") {
+			if (speaker == "brother_talk") {
 				GameObject.Find ("brother").GetComponent<Animator> ().Play ("brother_talk");
 			}
 
-			if (objectWork == "robot_barton") {
+			if (speaker == "robot_barton") {
 				if (GameObject.Find ("char_barton") != null) {
 					GameObject.Find ("char_barton").GetComponent<Animator> ().Play ("char_barton_talk");
 					// speak
@@ -682,7 +682,7 @@ public class game_interface : MonoBehaviour {
 			}
 
 
-			if (objectWork == "robot_diet") {
+			if (speaker == "robot_diet") {
 				GameObject.Find ("scene_diet_objects_intercom").GetComponent<Animator> ().Play ("intercomTalking");
 				// speak
 				if (lengthOfText < 11) {
@@ -695,7 +695,7 @@ public class game_interface : MonoBehaviour {
 					}
 				}
 			}
-			if (objectWork == "char_diet") {
+			if (speaker == "char_diet") {
 				GameObject.Find ("char_diet_Oddy").GetComponent<Animator> ().Play ("char_diet_talk");
 				// speak
 				if (lengthOfText < 11) {
@@ -711,7 +711,7 @@ public class game_interface : MonoBehaviour {
 			}
 		}
 
-		if (objectWork == "sleepingOdissey" ) {
+		if (speaker == "sleepingOdissey" ) {
 			character.Instance.setCharacterState("char_sleep_talk");
 
 			if (lengthOfText < 11) {
@@ -730,12 +730,12 @@ public class game_interface : MonoBehaviour {
 		// x 1.5. Text above y 1.6 is reset to (0, 1.5), which also centres it horizontally.
 		if (charGO != null) {
 			// проверка на пределы экрана
-			Vector3 abuttonPosStart = UnityEngine.Camera.main.WorldToScreenPoint (new Vector3 (charGO.transform.position.x - subtitles.GetComponent<Renderer> ().bounds.size.x / 2, charGO.transform.position.y));
-			Vector3 abuttonPosEnd = UnityEngine.Camera.main.WorldToScreenPoint (new Vector3 (charGO.transform.position.x + subtitles.GetComponent<Renderer> ().bounds.size.x / 2, charGO.transform.position.y));
-			if (abuttonPosStart.x < 50) {
+			Vector3 leftEdgeOnScreen = UnityEngine.Camera.main.WorldToScreenPoint (new Vector3 (charGO.transform.position.x - subtitles.GetComponent<Renderer> ().bounds.size.x / 2, charGO.transform.position.y));
+			Vector3 rightEdgeOnScreen = UnityEngine.Camera.main.WorldToScreenPoint (new Vector3 (charGO.transform.position.x + subtitles.GetComponent<Renderer> ().bounds.size.x / 2, charGO.transform.position.y));
+			if (leftEdgeOnScreen.x < 50) {
 				subtitles.transform.position = new Vector2 (UnityEngine.Camera.main.ScreenToWorldPoint (new Vector3 (50, subtitles.transform.position.y, subtitles.transform.position.z)).x + subtitles.GetComponent<Renderer> ().bounds.size.x / 2, subtitles.transform.position.y);
 			}
-			if (abuttonPosEnd.x > UnityEngine.Camera.main.pixelWidth * 0.9f) {
+			if (rightEdgeOnScreen.x > UnityEngine.Camera.main.pixelWidth * 0.9f) {
 				subtitles.transform.position = new Vector2 (UnityEngine.Camera.main.ScreenToWorldPoint (new Vector3 (UnityEngine.Camera.main.pixelWidth * 0.9f, subtitles.transform.position.y, subtitles.transform.position.z)).x - subtitles.GetComponent<Renderer> ().bounds.size.x / 2, subtitles.transform.position.y);
 			}
 			if (asp < 1.4f) {
@@ -751,7 +751,7 @@ public class game_interface : MonoBehaviour {
 		// In special mode the speaker key is voiced before the line. specialIsSpeakingOver turns
 		// true only on the last phrase of a dialog set.
 		if (engine.Instance.specialMode) {
-			engine.Instance.textToVoice.GetComponent<TestVoice> ().sayText ("special_mode_game_char_"+objectWork);
+			engine.Instance.textToVoice.GetComponent<TestVoice> ().sayText ("special_mode_game_char_"+speaker);
 			engine.Instance.textToVoice.GetComponent<TestVoice> ().sayText (removeEmotions (dialog_id));
 			engine.Instance.specialIsSpeakingOver = false;
 			if(!isThereIsSubtitlesNextPhrase()){
@@ -822,18 +822,18 @@ public class game_interface : MonoBehaviour {
 	}
 
 	public void finishTask(string taskNum){
-		int freeTaskNumber = -1;
+		int taskSlot = -1;
 		for(int i = 0; i<tasks.Length; i++){
 			// Only the first slot holding this id is cleared. Unknown ids queue no message.
 			if (tasks[i] == taskNum) {
-				freeTaskNumber = i;
+				taskSlot = i;
 				break;
 			}
 		}
-		if (freeTaskNumber == -1) {
+		if (taskSlot == -1) {
 			return;
 		}
-		tasks [freeTaskNumber] = string.Empty;
+		tasks [taskSlot] = string.Empty;
 
 		addMessageToLine (taskNum, false);
 	}
@@ -884,37 +884,37 @@ public class game_interface : MonoBehaviour {
 		task.transform.GetChild (1).gameObject.SetActive (false);
 		task.transform.GetChild (2).gameObject.SetActive (false);
 
-		int freeKey = -1;
+		int messageKey = -1;
 		// Slots are reused, so the first non-empty index is shown, which is not always the oldest
 		// message.
 		for(int i = 0; i<messages.Length; i++){
 			if (messages[i] != null && messages[i] != string.Empty) {
-				freeKey = i;
+				messageKey = i;
 				break;
 			}
 		}
 
-		if (freeKey == -1) {
+		if (messageKey == -1) {
 			return;
 		}
 		// The prefix picks the sound and the icon: child 1 for a new task, child 2 for a completed
 		// one. It is removed before the text is shown.
-		if (messages [freeKey].Contains (":begin: ")) {
-			messages [freeKey] = messages [freeKey].Replace (":begin: ",string.Empty);
+		if (messages [messageKey].Contains (":begin: ")) {
+			messages [messageKey] = messages [messageKey].Replace (":begin: ",string.Empty);
 			engine.Instance.playSoundByID ("new_task");
 			task.transform.GetChild (1).gameObject.SetActive (true);
 		}
-		if (messages [freeKey].Contains (":complete: ")) {
-			messages [freeKey] = messages [freeKey].Replace (":complete: ",string.Empty);
+		if (messages [messageKey].Contains (":complete: ")) {
+			messages [messageKey] = messages [messageKey].Replace (":complete: ",string.Empty);
 			engine.Instance.playSoundByID ("task_complete");
 			task.transform.GetChild (2).gameObject.SetActive (true);
 		}
 
-		task.transform.GetChild (0).GetComponent<TextMesh> ().text = messages [freeKey];
+		task.transform.GetChild (0).GetComponent<TextMesh> ().text = messages [messageKey];
 
-		task.transform.GetChild (0).transform.GetChild (0).GetComponent<TextMesh> ().text = messages [freeKey];
+		task.transform.GetChild (0).transform.GetChild (0).GetComponent<TextMesh> ().text = messages [messageKey];
 
-		messages[freeKey] = string.Empty;
+		messages[messageKey] = string.Empty;
 		task.GetComponent<Animator> ().Play ("taskController_show");
 	}
 
@@ -1038,10 +1038,10 @@ public class game_interface : MonoBehaviour {
 	public void markObjects(){
 		markedObjects = true;
 		Component[] allObjects = GameObject.Find ("objects").GetComponentsInChildren (typeof(Animator));
-		foreach (Component CurrentcObject in allObjects) {
-			if(CurrentcObject.GetComponent<BoxCollider2D>()!=null){
-				if(CurrentcObject.GetComponent<BoxCollider2D>().isActiveAndEnabled){
-					Instantiate(mark_item, CurrentcObject.transform.position, mark_item.transform.rotation);
+		foreach (Component animator in allObjects) {
+			if(animator.GetComponent<BoxCollider2D>()!=null){
+				if(animator.GetComponent<BoxCollider2D>().isActiveAndEnabled){
+					Instantiate(mark_item, animator.transform.position, mark_item.transform.rotation);
 				}
 			}
 		}
@@ -1128,8 +1128,7 @@ public class game_interface : MonoBehaviour {
 					DestroyObject (inventory [i]);
 					// Shift the rest left so the inventory stays packed with no gaps. Both slot
 					// helpers stop at the first null, so a hole would hide every item after it.
-					// The last slot is never filled by the shown loops, so a null always moves
-					// into the freed end.
+					// The last slot is never filled, so a null always moves into the freed end.
 					for (int j = i; j < inventory.Length-1; j++) {
 						inventory [j] = inventory [j + 1];
 					}
@@ -1227,9 +1226,9 @@ public class game_interface : MonoBehaviour {
 		msgWindow.transform.position = new Vector2 (-50, -50);
 		// hidingMsgWindow stays true for 0.1 s after hiding.
 		hidingMsgWindow = true;
-		Invoke ("enableMshEntering",0.1f);
+		Invoke ("enableMsgEntering",0.1f);
 	}
-	private void enableMshEntering(){
+	private void enableMsgEntering(){
 		hidingMsgWindow = false;
 	}
 }
